@@ -54,5 +54,14 @@ namespace KxParser.Tests
             Assert.Equal(state, lexer.GetState());
             Assert.Empty(lexer.GetAllTokens());
         }
+
+        [Fact]
+        public void LexAnchorsEveryAlternativeOfAPattern()
+        {
+            PmLexer lexer = Lex("12-3 - 4", new[] { new TokenDefinition("\\+|-", "op"), new TokenDefinition("[0-9]+", "num"), new TokenDefinition(" +", "ws") }, " ");
+
+            Assert.Equal(new[] { "num 12", "op -", "num 3", "op -", "num 4", "$ $" },
+                         lexer.GetNonIgnoredTokens().Select(token => token.Name + " " + token.Content));
+        }
     }
 }

@@ -10,9 +10,9 @@ namespace KxParser.Lexer.Pm {
 
         public RegexMatcher(string regex)
         {
-            // The leading caret anchors every pattern, so a match can never skip leading
-            // characters.
-            _regex = new Regex(string.Format("^{0}", regex));
+            // The leading caret anchors the whole pattern, every alternative included, so a match
+            // can never skip leading characters.
+            _regex = new Regex(string.Format("^(?:{0})", regex));
         }
 
         public int Match(string text)
