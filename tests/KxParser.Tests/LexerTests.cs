@@ -63,5 +63,15 @@ namespace KxParser.Tests
             Assert.Equal(new[] { "num 12", "op -", "num 3", "op -", "num 4", "$ $" },
                          lexer.GetNonIgnoredTokens().Select(token => token.Name + " " + token.Content));
         }
+
+        [Fact]
+        public void LexPlacesAnErrorBeforeTheLastTokenOfALineOnThatLine()
+        {
+            PmLexer lexer = Lex("1 #+\n2", new[] { new TokenDefinition("\\+", "plus"), new TokenDefinition("[0-9]+", "num"), new TokenDefinition(" +", "ws") }, " ", "+");
+
+            Token errorToken = lexer.GetErrorTokens().Single();
+            Assert.Equal(1, errorToken.LineNumber);
+            Assert.Equal("ERR='#',[2-2][2-2] *", errorToken.ToString());
+        }
     }
 }

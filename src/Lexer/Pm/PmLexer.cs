@@ -141,6 +141,11 @@ namespace KxParser.Lexer.Pm {
                         _lineIndex += match;
                         _totalIndex += match;
 
+                        // The error text ends where a token was just matched, so it is put before
+                        // that token to keep the order, before the next line is read.
+                        if (!string.IsNullOrEmpty(errorToken))
+                            AddErrorToken(ref errorToken, false, false);
+
                         if (_lineRemaining.Length == 0)
                             ReadNextInputLine();
 
@@ -169,12 +174,6 @@ namespace KxParser.Lexer.Pm {
                         }
 
                     } while (_lineRemaining != null && _lineRemaining.Length > 0 && !_errorDelimiters.Contains(_lineRemaining[0].ToString()));
-                }
-                else if (!string.IsNullOrEmpty(errorToken))
-                {
-                    // The error text ends where a token was just matched, so it is put before that
-                    // token to keep the order.
-                    AddErrorToken(ref errorToken, false, false);
                 }
             }
 
