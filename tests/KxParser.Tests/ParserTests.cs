@@ -57,5 +57,14 @@ namespace KxParser.Tests
 
             Assert.Contains("Duplicate items in terminals and non-terminals are not allowed!", output.ToString());
         }
+
+        [Fact]
+        public void ParseJoinsOnlyStatesWithTheSameItems()
+        {
+            Grammar[] grammars = new[] { new Grammar("S'", "S"), new Grammar("S", "x A"), new Grammar("S", "y A"), new Grammar("S", "y D"), new Grammar("A", "a B"), new Grammar("D", "a e"), new Grammar("B", "c") };
+
+            Assert.True(Parse("y a e", Literals("x", "y", "a", "c", "e"), grammars));
+            Assert.True(Parse("x a c", Literals("x", "y", "a", "c", "e"), grammars));
+        }
     }
 }

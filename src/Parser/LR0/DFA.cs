@@ -78,8 +78,8 @@ namespace KxParser.Parser.LR0
                     bool exists = false;
                     foreach (State state1 in _dfaStates)
                     {
-                        // The closure is rebuilt per candidate state; a match means every item of
-                        // that state is found in the closure.
+                        // The closure is rebuilt per candidate state; a match means that state
+                        // holds the same items as the closure.
                         ProductionItem[] items = state1.GetItemsPlusDependants(productionItems.ToArray());
                         if (state1.CompatibleStateExists(items))
                         {

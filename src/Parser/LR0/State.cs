@@ -34,8 +34,8 @@ namespace KxParser.Parser.LR0
         private List<ProductionItem> ProductionItemList;
 
         /// <summary>
-        /// True when every item of this state is equal to some item in the given set, so the given
-        /// set may hold more items than the state.
+        /// True when this state and the given set hold the same items: every item of each is equal
+        /// to some item of the other.
         /// </summary>
         public bool CompatibleStateExists(ProductionItem[] productionItems)
         {
@@ -49,7 +49,7 @@ namespace KxParser.Parser.LR0
                 }
                 if (!exists) return false;
             }
-            return true;
+            return productionItems.All(item => ProductionItemList.Contains(item));
         }
 
         public void AddProductionItems(ProductionItem[] items)
