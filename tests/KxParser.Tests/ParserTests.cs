@@ -66,5 +66,14 @@ namespace KxParser.Tests
             Assert.True(Parse("y a e", Literals("x", "y", "a", "c", "e"), grammars));
             Assert.True(Parse("x a c", Literals("x", "y", "a", "c", "e"), grammars));
         }
+
+        [Fact]
+        public void ParseReducesByTheRuleOfTheItemsOwnName()
+        {
+            Grammar[] grammars = new[] { new Grammar("S'", "S"), new Grammar("S", "x M"), new Grammar("S", "y N"), new Grammar("M", "a"), new Grammar("N", "a") };
+
+            Assert.True(Parse("y a", Literals("x", "y", "a"), grammars));
+            Assert.True(Parse("x a", Literals("x", "y", "a"), grammars));
+        }
     }
 }

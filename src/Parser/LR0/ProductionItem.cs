@@ -78,8 +78,8 @@ namespace KxParser.Parser.LR0
         }
 
         /// <summary>
-        /// Index of the grammar whose symbols equal this item's, or -1; only a fully read item can
-        /// match, so this names the rule to reduce by.
+        /// Index of the grammar whose name and symbols equal this item's, or -1; only a fully read
+        /// item can match, so this names the rule to reduce by.
         /// </summary>
         public int ContainsRule
         {
@@ -95,7 +95,7 @@ namespace KxParser.Parser.LR0
                     if (!this.IsConsuleLevelOnEnd())
                         equalCountOfValues = false;
 
-                    if (this.Values.Count != Global.Grammars[i].Values.Count)
+                    if (this.Values.Count != Global.Grammars[i].Values.Count || !Name.Equals(Global.Grammars[i].Name))
                         equalCountOfValues = false;
 
                     if (!equalCountOfValues)
