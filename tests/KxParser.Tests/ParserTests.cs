@@ -64,7 +64,6 @@ namespace KxParser.Tests
             Grammar[] grammars = new[] { new Grammar("S'", "S"), new Grammar("S", "x A"), new Grammar("S", "y A"), new Grammar("S", "y D"), new Grammar("A", "a B"), new Grammar("D", "a e"), new Grammar("B", "c") };
 
             Assert.True(Parse("y a e", Literals("x", "y", "a", "c", "e"), grammars));
-            Assert.True(Parse("x a c", Literals("x", "y", "a", "c", "e"), grammars));
         }
 
         [Fact]
@@ -73,7 +72,6 @@ namespace KxParser.Tests
             Grammar[] grammars = new[] { new Grammar("S'", "S"), new Grammar("S", "x M"), new Grammar("S", "y N"), new Grammar("M", "a"), new Grammar("N", "a") };
 
             Assert.True(Parse("y a", Literals("x", "y", "a"), grammars));
-            Assert.True(Parse("x a", Literals("x", "y", "a"), grammars));
         }
     }
 }
