@@ -65,5 +65,10 @@ namespace KxParser.Parser.LR0
 
             return (Action == ((TableAction)obj).Action) && (Data == ((TableAction)obj).Data);
         }
+
+        public override int GetHashCode()
+        {
+            return HashCode.Combine(Action, Data);
+        }
     }
 }
