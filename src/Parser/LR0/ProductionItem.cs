@@ -72,7 +72,7 @@ namespace KxParser.Parser.LR0
             }
         }
 
-        private bool IsConsuleLevelOnEnd()
+        private bool IsConsumeLevelOnEnd()
         {
             return ConsumeLevel == Values.Count;
         }
@@ -92,7 +92,7 @@ namespace KxParser.Parser.LR0
                     equalCountOfValues = true;
                     equalItemsInValues = true;
 
-                    if (!this.IsConsuleLevelOnEnd())
+                    if (!this.IsConsumeLevelOnEnd())
                         equalCountOfValues = false;
 
                     if (this.Values.Count != Global.Grammars[i].Values.Count || !Name.Equals(Global.Grammars[i].Name))
@@ -145,26 +145,26 @@ namespace KxParser.Parser.LR0
 
         public override string ToString()
         {
-            var demarketorSet = false;
+            var demarkatorSet = false;
 
             var strResult = Name + Global.Equalator;
 
             for (int i = 0; i < Values.Count; i++)
             {
-                // Puts the marker before the symbol at the read position, e.g. "A = x . y" when
+                // Puts the marker before the symbol at the read position, e.g. "A -> x @ y" when
                 // ConsumeLevel is 1.
                 if (i == ConsumeLevel)
                 {
                     strResult += " " + Global.Demarkator;
-                    demarketorSet = true;
+                    demarkatorSet = true;
                 }
 
                 strResult += " " + Values[i];
             }
 
-            if (!demarketorSet)
+            if (!demarkatorSet)
             {
-                //If demarketor is not set, then it's last.
+                //If demarkator is not set, then it's last.
                 strResult += " " + Global.Demarkator;
             }
 
