@@ -136,7 +136,7 @@ namespace KxParser.Lexer.Pm {
                             TotalIndex = _totalIndex,
                         });
 
-                        findMoreTokenMatches(i + 1, _tokenContents);
+                        FindMoreTokenMatches(i + 1, _tokenContents);
 
                         _lineIndex += match;
                         _totalIndex += match;
@@ -192,7 +192,7 @@ namespace KxParser.Lexer.Pm {
 
             // The end marker is added only when the text has none, so the parser always sees one
             // final end marker.
-            var exists = _kxTokens.Any(mxToken => mxToken.Name.Equals(Global.Ender));
+            var exists = _kxTokens.Any(token => token.Name.Equals(Global.Ender));
             if (!exists) _kxTokens.Add(new Token
             {
                 Name = Global.Ender,
@@ -240,7 +240,7 @@ namespace KxParser.Lexer.Pm {
         /// Adds the name of every later definition that also matches the token text, giving the
         /// parser other terminal names to try.
         /// </summary>
-        private void findMoreTokenMatches(int startPosition, string content)
+        private void FindMoreTokenMatches(int startPosition, string content)
         {
             for (int i = startPosition; i < _tokenDefinitions.Length; i++)
             {
