@@ -47,7 +47,7 @@ namespace KxParser.Lexer.Pm {
 
             // A rule for a literal dollar sign comes first, so the end marker in the text is
             // always matched before user rules.
-            _tokenDefinitions = new TokenDefinition[] { new TokenDefinition("\\$", "$") }.Concat(tokenDefinitions).ToArray();
+            _tokenDefinitions = new TokenDefinition[] { new TokenDefinition("\\$", Global.Ender) }.Concat(tokenDefinitions).ToArray();
             foreach (TokenDefinition tokenDefinition in _tokenDefinitions)
             {
                 if (string.IsNullOrEmpty(tokenDefinition.Token.ToString()))
