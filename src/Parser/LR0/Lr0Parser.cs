@@ -73,9 +73,7 @@ namespace KxParser.Parser.LR0
                 Console.WriteLine(table);
 
                 parsingProcedure = new ParsingProcedure(table, dfa.GetStates(), Global.InputTokens);
-                var result = parsingProcedure.Parse();
-
-                return result;
+                return parsingProcedure.Parse();
             }
             catch (Exception e)
             {

@@ -155,8 +155,7 @@ namespace KxParser.Parser.LR0
             if (!IsError) return null;
             // The failing token has already been dequeued, so its index is total minus remaining
             // minus one; 10 tokens with 6 left gives index 3.
-            var tt = _inputTokens.Length - (_input.Count + 1);
-            return _inputTokens[tt];
+            return _inputTokens[_inputTokens.Length - (_input.Count + 1)];
         }
     }
 }

@@ -74,10 +74,9 @@ namespace KxParser.Parser.LR0
             var queue = new Queue<ProductionItem>();
             foreach (ProductionItem item in items)
             {
-                ProductionItem sourceItem = item;
                 // Copies are made so items in other states and in the grammar keep their own
                 // NextState, OverItem and CurrentState.
-                var productionItem = new ProductionItem(sourceItem);
+                var productionItem = new ProductionItem(item);
                 productionItems.Add(productionItem);
                 queue.Enqueue(productionItem);
             }
@@ -104,8 +103,7 @@ namespace KxParser.Parser.LR0
             // compare against another state.
             foreach (ProductionItem pi in productionItems)
             {
-                ProductionItem pi1 = pi;
-                pi1.CurrentState = this;
+                pi.CurrentState = this;
             }
             return productionItems.ToArray();
         }
@@ -117,9 +115,7 @@ namespace KxParser.Parser.LR0
 
         public override string ToString()
         {
-            const string returnValue = "State Id={0} - ";
-
-            return GetProductionItems().Aggregate(Environment.NewLine + string.Format(returnValue, Id), (current, productionItem) => current + (Environment.NewLine + productionItem));
+            return GetProductionItems().Aggregate(Environment.NewLine + string.Format("State Id={0} - ", Id), (current, productionItem) => current + (Environment.NewLine + productionItem));
         }
     }
 }
