@@ -19,8 +19,8 @@ namespace KxParser.Parser.LR0
                 {
                     // The start production gets the end marker appended once, so building twice
                     // adds no second marker.
-                    string lastOrDefault = productionItem.Values.LastOrDefault();
-                    if (!lastOrDefault.Equals(Global.Ender)) productionItem.Values.Add(Global.Ender);
+                    string lastValue = productionItem.Values.LastOrDefault();
+                    if (!lastValue.Equals(Global.Ender)) productionItem.Values.Add(Global.Ender);
 
                     // Ids are list position plus one, so the first state is 1, which the parser
                     // assumes.
@@ -68,7 +68,7 @@ namespace KxParser.Parser.LR0
                     productionItems.Clear();
                     // These are the items in the current state that move over nextPath; their
                     // NextState and OverItem are set so the table can read the transition later.
-                    IEnumerable<ProductionItem> hardProductionItems = currentState.GetProductionItems().Where(productionItem => productionItem.CanConsume(nextPath));
+                    IEnumerable<ProductionItem> movingProductionItems = currentState.GetProductionItems().Where(productionItem => productionItem.CanConsume(nextPath));
                     productionItems.AddRange(
                         currentState.GetProductionItems()
                             .Where(productionItem => productionItem.CanConsume(nextPath))
@@ -76,16 +76,16 @@ namespace KxParser.Parser.LR0
                         );
 
                     bool exists = false;
-                    foreach (State state1 in _dfaStates)
+                    foreach (State dfaState in _dfaStates)
                     {
                         // The closure is rebuilt per candidate state; a match means that state
                         // holds the same items as the closure.
-                        ProductionItem[] items = state1.GetItemsPlusDependants(productionItems.ToArray());
-                        if (state1.CompatibleStateExists(items))
+                        ProductionItem[] items = dfaState.GetItemsPlusDependants(productionItems.ToArray());
+                        if (dfaState.CompatibleStateExists(items))
                         {
-                            foreach (ProductionItem productionItem in hardProductionItems)
+                            foreach (ProductionItem productionItem in movingProductionItems)
                             {
-                                productionItem.NextState = state1;
+                                productionItem.NextState = dfaState;
                                 productionItem.OverItem = nextPath;
                             }
                             exists = true;
@@ -99,7 +99,7 @@ namespace KxParser.Parser.LR0
                         ProductionItem[] items = newState.GetItemsPlusDependants(productionItems.ToArray());
                         newState.AddProductionItems(items);
 
-                        foreach (ProductionItem productionItem in hardProductionItems)
+                        foreach (ProductionItem productionItem in movingProductionItems)
                         {
                             productionItem.NextState = newState;
                             productionItem.OverItem = nextPath;

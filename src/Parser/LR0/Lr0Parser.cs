@@ -16,19 +16,19 @@ namespace KxParser.Parser.LR0
         /// </summary>
         public Lr0Parser(Grammar[] grammars, string[] tokenNames)
         {
-            var prds = grammars.Select(p => new ProductionItem(p)).ToList();
+            var productionItems = grammars.Select(p => new ProductionItem(p)).ToList();
 
             // One entry per distinct left-hand name, in first-seen order, because several rules
             // may share a name.
-            var nonTm = new List<string>();
+            var nonTerminals = new List<string>();
 
             foreach (var g in grammars)
-                if (!nonTm.Contains(g.Name))
-                    nonTm.Add(g.Name);
+                if (!nonTerminals.Contains(g.Name))
+                    nonTerminals.Add(g.Name);
 
-            Global.Grammars = prds.ToArray();
+            Global.Grammars = productionItems.ToArray();
             Global.Terminals = tokenNames;
-            Global.NonTerminals = nonTm.ToArray();
+            Global.NonTerminals = nonTerminals.ToArray();
 
             // On a name clash the constructor only reports and returns, leaving the globals
             // already set.
